@@ -4,7 +4,7 @@ namespace StdBackgrWorker {
     using System.Runtime.InteropServices;
     using System.Runtime.InteropServices.ComTypes;
 
-    [CoClass(typeof(StdBackgrWorkerMonitorClass))]
+    [ComImport, CoClass(typeof(StdBackgrWorkerMonitorClass))]
     [Guid("3730B523-B7CD-4987-B52E-42A533A325EA")]
     public interface StdBackgrWorkerMonitor : _StdBackgrWorkerMonitor {
     }
@@ -36,6 +36,10 @@ namespace StdBackgrWorker {
                 m_TickDelegate();
         }
     }
+    [ComEventInterface(typeof(__StdXTimer), typeof(__StdXTimer_EventProvider))]
+    public interface __StdXTimer_Event {
+        event __StdXTimer_TickEventHandler Tick;
+    }
     [ComVisibleAttribute(false)]
     public delegate void __StdXTimer_TickEventHandler();
     [ComImport]
@@ -55,6 +59,8 @@ namespace StdBackgrWorker {
         [DispId(1610809347)]
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
         public extern virtual void RaiseTick();
+
+        public extern virtual event __StdXTimer_TickEventHandler Tick;
     }
     [ComImport]
     [ClassInterface(ClassInterfaceType.None), TypeLibType(TypeLibTypeFlags.FCanCreate), Guid("6D770266-D709-4377-B137-58F558672D25")]
