@@ -1,5 +1,4 @@
 namespace StdBackgrWorker {
-    using System;
     using System.Runtime.InteropServices;
     using System.Threading;
 
