@@ -1,8 +1,6 @@
 namespace StdBackgrWorker {
-    using System;
     using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
-    using System.Runtime.InteropServices.ComTypes;
 
     [ComImport, CoClass(typeof(StdBackgrWorkerMonitorClass))]
     [Guid("3730B523-B7CD-4987-B52E-42A533A325EA")]
