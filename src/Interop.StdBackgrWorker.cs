@@ -123,13 +123,12 @@ namespace StdBackgrWorker {
         private IConnectionPointContainer m_ConnectionPointContainer;
 
         private void Init() {
-            IConnectionPoint tmp = null;
-            Guid g1 = new Guid(new byte[] {0xc3, 0xaf, 0x0, 0x7e, 0x7e, 0x93, 0xcb, 0x4e, 0xb4,
-                                           0xf1, 0xa5, 0x5, 0xec, 0x29, 0x7c, 0x84});
+            Guid eventInterfaceId = new Guid(new byte[] {0xc3, 0xaf, 0x0, 0x7e, 0x7e, 0x93, 0xcb, 0x4e, 0xb4,
+                                                         0xf1, 0xa5, 0x5, 0xec, 0x29, 0x7c, 0x84});
             // The connection point is looked up by the event interface ID held in these bytes. If
-            // the container has no such point, tmp stays null and the next Advise call fails.
-            m_ConnectionPointContainer.FindConnectionPoint(ref g1, out tmp);
-            m_ConnectionPoint = (IConnectionPoint)tmp;
+            // the container has no such point, m_ConnectionPoint stays null and the next Advise call
+            // fails.
+            m_ConnectionPointContainer.FindConnectionPoint(ref eventInterfaceId, out m_ConnectionPoint);
             m_aEventSinkHelpers = new ArrayList();
         }
 
@@ -144,14 +143,12 @@ namespace StdBackgrWorker {
                 if (m_ConnectionPoint == null)
                     Init();
                 __StdXTimer_SinkHelper eventSinkHelper = new __StdXTimer_SinkHelper();
-                int dwCookie = 0;
                 // Advise registers the sink with the COM object before the delegate is stored.
                 // Tick checks the delegate for null, so a callback that arrives in between is
                 // ignored.
-                m_ConnectionPoint.Advise(eventSinkHelper, out dwCookie);
                 // The cookie is the only handle Unadvise accepts, so it stays with the sink it
                 // belongs to.
-                eventSinkHelper.m_dwCookie = dwCookie;
+                m_ConnectionPoint.Advise(eventSinkHelper, out eventSinkHelper.m_dwCookie);
                 eventSinkHelper.m_TickDelegate = handler;
                 m_aEventSinkHelpers.Add(eventSinkHelper);
             }
