@@ -163,8 +163,8 @@ namespace StdBackgrWorker {
                 // The list is null before the first add and after the last removal, so a removal
                 // at those times does nothing.
                 if (m_aEventSinkHelpers != null) {
-                    int i = m_aEventSinkHelpers.Count;
-                    for (int j = 0; j < i; j++) {
+                    int count = m_aEventSinkHelpers.Count;
+                    for (int j = 0; j < count; j++) {
                         __StdXTimer_SinkHelper eventSinkHelper = (__StdXTimer_SinkHelper)m_aEventSinkHelpers[j];
                         // Only the first sink whose delegate equals the handler is removed. A
                         // handler added twice needs two removals, and a handler that was never
@@ -178,7 +178,7 @@ namespace StdBackgrWorker {
                             // The count was read before RemoveAt, so a value of one means the sink
                             // just removed was the last. The connection point is then released and
                             // both fields are cleared, so the next add_Tick runs Init again.
-                            if (i == 1) {
+                            if (count == 1) {
                                 Marshal.ReleaseComObject(m_ConnectionPoint);
                                 m_ConnectionPoint = null;
                                 m_aEventSinkHelpers = null;
